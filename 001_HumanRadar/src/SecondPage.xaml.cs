@@ -38,8 +38,8 @@ namespace HumanRadar
             // next time the page opens.
             bool isMeter = DataBase.Default.IsMeter();
             
-            // ListOfContact is never cleared, so every return to this page appends the same
-            // encounters again after the earlier ones.
+            // The list is filled afresh each time the page appears.
+            ListOfContact.Clear();
             foreach (var contact in DataBase.Default.GetContactForTwoDay())
             { 
                 // A contact without a name is shown as "N/A".

@@ -93,6 +93,11 @@ namespace HumanRadar.Tests
             Assert.Equal(new[] { now.ToLocalTime().ToString(), now.Date.AddDays(-1).ToLocalTime().ToString() }, list.Select(c => c.Date));
             Assert.All(list, c => Assert.Equal("1.25 m", c.Meter));
 
+            // Back from the background, the page appears again and lists each contact once.
+            host.Sleep();
+            host.Resume();
+            Assert.Equal(2, list.Count);
+
             Assert.True(host.Tap("Radar"));
             Assert.True(host.RunUntil(() => host.CurrentPage is MainPage, 1));
             Assert.True(host.Tap("Alarms"));

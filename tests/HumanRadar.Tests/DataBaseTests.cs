@@ -28,8 +28,9 @@ namespace HumanRadar.Tests
         {
             var yesterday = DateTime.UtcNow.Date.AddDays(-1);
             var device = Guid.NewGuid();
+            // The day's last half second still belongs to that day.
+            Save(device, yesterday.AddHours(23).AddMinutes(59).AddSeconds(59.5));
             Save(device, yesterday.AddHours(12));
-            Save(device, yesterday.AddHours(13));
             Save(device, yesterday.AddDays(1));
             Save(Guid.NewGuid(), yesterday.AddHours(12));
 

@@ -65,6 +65,7 @@ namespace HumanRadar.Controller
                 .Subscribe(WhenScanned);
 
             TimerLifeAndAcontact();
+            InitAdvertiser();
         }
 
         private void TimerLifeAndAcontact()

@@ -36,15 +36,14 @@ namespace HumanRadar.Controller
             lock (locker)
             {
                 var start = contact.Date.Date;
-                // The day window ends at 23:59:59, so a contact in the day's last second falls
-                // outside it.
-                var end = start.Date.Add(new TimeSpan(23, 59, 59));
+                // The day window ends at the next midnight, which it excludes.
+                var end = start.AddDays(1);
 
                 // Check and insert run under the same lock, which keeps a second row for the same
                 // device and day from getting in between.
                 if (db.Table<Contact>().Where(s => 
                 s.Date >= start &&
-                s.Date <= end &&
+                s.Date < end &&
                 s.Device == contact.Device).Count() == 0)
                 {
                     db.Insert(contact);
@@ -57,10 +56,10 @@ namespace HumanRadar.Controller
             lock (locker)
             {
                 var start = DateTime.UtcNow.Date;
-                var end = DateTime.UtcNow.Date.Add(new TimeSpan(23, 59, 59));
+                var end = DateTime.UtcNow.Date.AddDays(1);
                 return db.Table<Contact>().Where(s =>
                 s.Date >= start &&
-                s.Date <= end).Count();
+                s.Date < end).Count();
             }            
         }
 
@@ -71,10 +70,10 @@ namespace HumanRadar.Controller
                 // Seven UTC days including today: from six days ago at midnight to the end of
                 // today.
                 var start = DateTime.UtcNow.Date.AddDays(-6);
-                var end = DateTime.UtcNow.Date.Add(new TimeSpan(23, 59, 59));
+                var end = DateTime.UtcNow.Date.AddDays(1);
                 return db.Table<Contact>().Where(s =>
                 s.Date >= start &&
-                s.Date <= end).Count();
+                s.Date < end).Count();
             }
         }
 
@@ -84,10 +83,10 @@ namespace HumanRadar.Controller
             {
                 // Yesterday and today in UTC, newest first.
                 var start = DateTime.UtcNow.Date.AddDays(-1);
-                var end = DateTime.UtcNow.Date.Add(new TimeSpan(23, 59, 59));
+                var end = DateTime.UtcNow.Date.AddDays(1);
                 return db.Table<Contact>().Where(s =>
                 s.Date >= start &&
-                s.Date <= end).OrderByDescending(s => s.Date).ToList();
+                s.Date < end).OrderByDescending(s => s.Date).ToList();
             }
         }
 
