@@ -129,9 +129,9 @@ namespace HumanRadar.AndroidHost
 
         void Execute(string[] words)
         {
-            var command = string.Join(" ", words);
+            // A command alone, or a command and a name.
             var name = words.Length == 2 ? words[1] : null;
-            switch (command == "screen" ? "screen" : words.Length == 2 ? words[0] : command)
+            switch (words.Length == 1 ? words[0] : name != null ? words[0] + " NAME" : null)
             {
                 case "screen":
                     WriteScreen();
@@ -142,26 +142,26 @@ namespace HumanRadar.AndroidHost
                 case "resume":
                     Resume();
                     break;
-                case "toggle":
+                case "toggle NAME":
                     if (!Toggle(name))
                     {
                         screen.WriteLine($"no switch named {name}");
                     }
                     break;
-                case "tap":
+                case "tap NAME":
                     if (!Tap(name))
                     {
                         screen.WriteLine($"nothing to tap named {name}");
                     }
                     break;
-                case "swipe":
+                case "swipe NAME":
                     if (!Enum.TryParse<SwipeDirection>(name, true, out var direction) || !Swipe(direction))
                     {
                         screen.WriteLine($"nothing to swipe {name}");
                     }
                     break;
                 default:
-                    screen.WriteLine($"unknown command: {command}");
+                    screen.WriteLine($"unknown command: {string.Join(" ", words)}");
                     break;
             }
         }
@@ -260,7 +260,11 @@ namespace HumanRadar.AndroidHost
 
         void Show(Page page)
         {
-            Navigation.Layout(new Rectangle(0, 0, 1080, 1920));
+            // Its views were enabled after the page was laid out, so they are laid out again.
+            foreach (var layout in Descendants(page).OfType<Layout>().ToList())
+            {
+                layout.ForceLayout();
+            }
             page.SendAppearing();
         }
 
