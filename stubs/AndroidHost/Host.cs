@@ -59,12 +59,17 @@ namespace HumanRadar.AndroidHost
             {
                 var stack = Navigation.Navigation.NavigationStack;
                 stack[stack.Count - 2].SendDisappearing();
-                Show(e.Page);
+                // Its views were enabled after the page was laid out, so they are laid out again.
+                foreach (var layout in Descendants(e.Page).OfType<Layout>().ToList())
+                {
+                    layout.ForceLayout();
+                }
+                e.Page.SendAppearing();
             };
             Navigation.Popped += (s, e) =>
             {
                 e.Page.SendDisappearing();
-                Show(CurrentPage);
+                CurrentPage.SendAppearing();
             };
             Navigation.Layout(new Rectangle(0, 0, 1080, 1920));
             App.SendStart();
@@ -256,16 +261,6 @@ namespace HumanRadar.AndroidHost
                     yield return line;
                 }
             }
-        }
-
-        void Show(Page page)
-        {
-            // Its views were enabled after the page was laid out, so they are laid out again.
-            foreach (var layout in Descendants(page).OfType<Layout>().ToList())
-            {
-                layout.ForceLayout();
-            }
-            page.SendAppearing();
         }
 
         static void EnablePlatform(Element element)
