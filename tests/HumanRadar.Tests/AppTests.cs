@@ -22,7 +22,7 @@ namespace HumanRadar.Tests
             var host = Phone.Start();
             Assert.False(host.RunUntil(() => host.BlackPixels() > 0, 3));
 
-            Phone.Scan(Phone.Home, Far);
+            Phone.Scan(Far);
             Assert.True(host.RunUntil(() => host.BlackPixels() > 0, 6));
         }
 
@@ -32,7 +32,7 @@ namespace HumanRadar.Tests
             var host = Phone.Start(Far);
             Assert.True(host.RunUntil(() => host.BlackPixels() > 0, 6));
 
-            Phone.Scan(Phone.Home, "");
+            Phone.Scan("");
             Assert.False(host.RunUntil(() => host.BlackPixels() == 0, 7));
             Assert.True(host.RunUntil(() => host.BlackPixels() == 0, 7));
         }

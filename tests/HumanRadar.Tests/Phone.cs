@@ -19,38 +19,36 @@ namespace HumanRadar.Tests
     /// </summary>
     public static class Phone
     {
-        public static string NewHome()
+        public static void NewHome()
         {
             var home = Path.Combine(Path.GetTempPath(), "humanradar-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(home, "Documents"));
             Environment.SetEnvironmentVariable("HOME", home);
-            return home;
         }
 
         public static Host Start(string scan = "", bool bluetoothOff = false, string answer = "y")
         {
-            var home = NewHome();
+            NewHome();
             foreach (var singleton in new[] { typeof(BLE), typeof(DataBase) })
             {
                 singleton.GetField("_Default", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             }
-            var host = new Host(Scan(home, scan), bluetoothOff, new StringWriter());
+            var host = new Host(Scan(scan), bluetoothOff, new StringWriter());
             host.Input.Deliver(answer);
             host.Start();
             return host;
         }
 
         /// <summary>
-        /// Writes what the radio hears; the scan file is read again each second.
+        /// Writes what the radio hears into the home folder; the scan file is read again each
+        /// second.
         /// </summary>
-        public static string Scan(string home, string lines)
+        public static string Scan(string lines)
         {
-            var file = Path.Combine(home, "scan.txt");
+            var file = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "scan.txt");
             File.WriteAllText(file, lines);
             return file;
         }
-
-        public static string Home => Environment.GetEnvironmentVariable("HOME");
 
         public static bool RunUntil(this Host host, Func<bool> done, double seconds)
         {
