@@ -46,6 +46,7 @@ namespace HumanRadar {
         private SKSvg userPicture;
 
         private bool pageIsActive;
+        private int redrawTimer;
         private bool meters = true;
 
         private readonly Dictionary<string, List<Device>> sectorDevices = new Dictionary<string, List<Device>>();
@@ -100,12 +101,13 @@ namespace HumanRadar {
             base.OnAppearing();
 
             pageIsActive = true;
-            // Returning pageIsActive keeps the timer running until OnDisappearing clears it. While
-            // the app is hidden, each tick skips the database read and the redraw but still keeps
-            // the timer alive.
+            var timer = ++redrawTimer;
+            // The timer keeps running until OnDisappearing clears pageIsActive, or a later
+            // OnAppearing starts a newer one. While the app is hidden, each tick skips the
+            // database read and the redraw but still keeps the timer alive.
             Xamarin.Forms.Device.StartTimer(TimeSpan.FromSeconds(2), () => {
                 if (!App.IsAppVisible) {
-                    return pageIsActive;
+                    return pageIsActive && timer == redrawTimer;
                 }
 
                 LogUtil.Log("Redraw radar {0}", pageIsActive);
@@ -115,7 +117,7 @@ namespace HumanRadar {
                 UpdateContact(DataBase.Default.GetContactForToday(), DataBase.Default.GetContactThisWeek());
                 Devices.InvalidateSurface();
 
-                return pageIsActive;
+                return pageIsActive && timer == redrawTimer;
             });
 
             LogUtil.Log("OnAppearing pageActive", pageIsActive);
@@ -146,6 +148,7 @@ namespace HumanRadar {
 
             // Clear canvas 
             canvas.Clear();
+            initPaint |= cx != info.Width / 2 || cy != info.Height / 2;
             cx = info.Width / 2;
             cy = info.Height / 2;
 
@@ -166,9 +169,8 @@ namespace HumanRadar {
 
         bool initPaint = true;
         private void InitPaint() {
-            // Paints, shaders and the SVG are created only on the first paint and reused
-            // afterwards. The gradients therefore keep the centre that was computed on that first
-            // pass.
+            // Paints, shaders and the SVG are created on the first paint and again whenever the
+            // centre moves, so the gradients stay centred; otherwise they are reused.
             if (initPaint) {
                 mainCirclePaint = new SKPaint {
                     Shader = SKShader.CreateRadialGradient(new SKPoint(cx, cy), MAIN_CIRCLE_RADIUS, new SKColor[] {

@@ -5,9 +5,9 @@ namespace HumanRadar.Droid
     {
         public string GetUniqueIdentifier()
         {
-            // Returns the hardware serial from Android.OS.Build; the value depends on the OS and
-            // device.
-            return Android.OS.Build.Serial;
+            // Returns the Android ID, which current Android versions keep per device, user and app
+            // signing key; they withhold the hardware serial from ordinary apps.
+            return Android.Provider.Settings.Secure.GetString(Android.App.Application.Context.ContentResolver, Android.Provider.Settings.Secure.AndroidId);
         }
     }
 }

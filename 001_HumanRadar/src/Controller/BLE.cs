@@ -61,8 +61,10 @@ namespace HumanRadar.Controller
                 ScanType = BleScanType.Balanced
             };
 
+            // Scan results come on the radio's thread; they are handled on the main thread, where
+            // the one-second timer also reads and removes devices.
             adapter.Scan(config)
-                .Subscribe(WhenScanned);
+                .Subscribe(scan => Xamarin.Forms.Device.BeginInvokeOnMainThread(() => WhenScanned(scan)));
 
             TimerLifeAndAcontact();
             InitAdvertiser();
