@@ -61,8 +61,8 @@ namespace HumanRadar.Controller
                 ScanType = BleScanType.Balanced
             };
 
-            // Scan results come on the radio's thread; they are handled on the main thread, where
-            // the one-second timer also reads and removes devices.
+            // Scan results may come on the radio's own thread; they are handled on the main thread,
+            // where the one-second timer also reads and removes devices.
             adapter.Scan(config)
                 .Subscribe(scan => Xamarin.Forms.Device.BeginInvokeOnMainThread(() => WhenScanned(scan)));
 
