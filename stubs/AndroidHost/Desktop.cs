@@ -1,4 +1,4 @@
-// Stand-ins for the Android head's Hardware and BluetoothService (002_HumanRadarDroid), which need
+// Stand-ins for the Android head's Hardware and BluetoothService (HumanRadar.Droid), which need
 // the Android SDK: this machine's name, Android's permission dialog on standard input, and the
 // stand-in radio's switch.
 using System.Collections.Generic;
