@@ -6,7 +6,7 @@ namespace HumanRadar.Droid
     {
         public BasePlatformPermission GetBlePermission()
         {
-            return new BlePlatfotmPermission();
+            return new BlePlatformPermission();
         }
 
         public void SwitchBluetooth()

@@ -4,7 +4,7 @@ using static Xamarin.Essentials.Permissions;
 
 namespace HumanRadar.Droid
 {
-    public class BlePlatfotmPermission: BasePlatformPermission
+    public class BlePlatformPermission: BasePlatformPermission
     {
         public override (string androidPermission, bool isRuntime)[] RequiredPermissions
         {
