@@ -391,11 +391,11 @@ namespace HumanRadar {
             Controller.DataBase.Default.SaveMeter(meters);
         }
 
-        private void OnBluetoothPermissionTogled(object sender, ToggledEventArgs e) {
+        private void OnBluetoothPermissionToggled(object sender, ToggledEventArgs e) {
             InitBLE();
         }
 
-        private void OnBluetoothStateTogled(object sender, ToggledEventArgs e) {
+        private void OnBluetoothStateToggled(object sender, ToggledEventArgs e) {
             DependencyService.Get<IBluetoothService>().SwitchBluetooth();
         }
 

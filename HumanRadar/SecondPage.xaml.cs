@@ -78,9 +78,9 @@ namespace HumanRadar
          */
         void OnItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-            ContactView _ = (ContactView) e.SelectedItem;
+            ContactView contact = (ContactView) e.SelectedItem;
 
-            LogUtil.Log("", _.Name, _.Date, _.Meter);
+            LogUtil.Log("", contact.Name, contact.Date, contact.Meter);
         }
     }
 }

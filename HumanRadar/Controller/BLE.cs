@@ -66,11 +66,11 @@ namespace HumanRadar.Controller
             adapter.Scan(config)
                 .Subscribe(scan => Xamarin.Forms.Device.BeginInvokeOnMainThread(() => WhenScanned(scan)));
 
-            TimerLifeAndAcontact();
+            TimerLifeAndContact();
             InitAdvertiser();
         }
 
-        private void TimerLifeAndAcontact()
+        private void TimerLifeAndContact()
         {
             // Returning true keeps the timer repeating every second for the life of the app.
             Xamarin.Forms.Device.StartTimer(TimeSpan.FromSeconds(1), () =>

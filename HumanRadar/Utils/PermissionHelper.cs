@@ -25,13 +25,13 @@ namespace HumanRadar.Utils
         /// Async void, so callers cannot await it; the callbacks run after the prompt closes, and
         /// exceptions are not returned to the caller.
         /// </summary>
-        public static async void CheckPermission<T>(T permission, Action onSucces, Action onFailed)
+        public static async void CheckPermission<T>(T permission, Action onSuccess, Action onFailed)
             where T : Permissions.BasePermission
         {
             var status = await CheckAndRequestPermissionAsync(permission);
             if (status == PermissionStatus.Granted)
             {
-                onSucces?.Invoke();
+                onSuccess?.Invoke();
             }
             else
             {
