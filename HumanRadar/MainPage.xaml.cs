@@ -321,7 +321,7 @@ namespace HumanRadar {
                 // Maps metres to radar units with a square root so near distances get more room.
                 // Examples: 2.5 m gives 520 * 0.5 = 260, the inner circle edge; 10 m or more gives
                 // 520, the outer edge.
-                var renderDistance = 520 * Math.Sqrt(Math.Min(distance / 10, 1));
+                var renderDistance = MAIN_CIRCLE_RADIUS * Math.Sqrt(Math.Min(distance / 10, 1));
 
                 // The angle is picked at random only once per device and then reused. A device
                 // keeps its bearing on the radar, and later updates move it only in or out along

@@ -171,12 +171,11 @@ namespace HumanRadar.Controller
                     remove.Add(device.Id);
                 }
             }
-            var isRemove = remove.Count > 0;
             foreach (var id in remove)
             {
                 devices.Remove(id);
             }
-            if (isRemove)
+            if (remove.Count > 0)
             {
                 OnDeviceUpdated?.Invoke(this, new List<Device>(devices.Values));
             }
